@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace NorvaVan.Utilities
+{
+    public class ClipResponseArray
+    {
+        [JsonProperty]
+        public ClipResponse[] failed;
+    }
+
+}
