@@ -53,6 +53,7 @@ namespace NorvaVanUtilities
         {
             if (m_Mutex != null)
             {
+                m_Mutex.ReleaseMutex();
                 m_Mutex.Close();
                 m_Mutex = null;
             }
