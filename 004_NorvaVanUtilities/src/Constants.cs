@@ -3,7 +3,7 @@ namespace NorvaVanUtilities
     /// <summary>
     /// Names and ids the utilities pass to Windows and to the time service.
     /// </summary>
-    public static class Constants
+    internal static class Constants
     {
         // CLSID of the Network List Manager coclass.
         public const string NetworkListManager = "DCB00C01-570F-4A9B-8D69-199FDBA5723B";
