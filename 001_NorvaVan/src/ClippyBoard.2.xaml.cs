@@ -1,5 +1,4 @@
 using NorvaVan.Server;
-using NorvaVan.StartPageNamespace;
 using NorvaVanUtilities;
 using log4net;
 using Newtonsoft.Json;
@@ -13,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
-using StartPage = NorvaVan.StartPageNamespace.StartPage;
 
 namespace NorvaVan
 {

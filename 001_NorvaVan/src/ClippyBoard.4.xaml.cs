@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using NorvaVan;
 using NorvaVan.Utilities;
-using NorvaVan.Classes;
 using NorvaVan.Properties;
 using System;
 using System.Collections.Generic;

@@ -12,26 +12,18 @@ using System.Net.Http;
 using NorvaVan.Dialogs;
 using NorvaVan.Properties;
 using NorvaVan.Utilities;
+using WindowsNativeMethod = NorvaVan.Utilities.WindowsNativeMethod;
 using NorvaVan.VisualElements;
 
 using NorvaVanUtilities;
-using NorvaVanUtilities.analytics;
-using NorvaVanUtilities.json;
-using NorvaVanUtilities.thrift.RemoteCopy;
 
 
 using System.Windows.Forms;
-using NorvaVanUtilities.thrift.GlideClipboard;
 using CustomWindowLib;
 
-using Thrift.Protocol;
 using System.IO.Pipes;
-using Thrift.Transport;
 using Microsoft.Win32;
-using NorvaVan.Services.RemoteCopyRestService;
 
-using NorvaVan.Controls;
-using Thrift;
 using Newtonsoft.Json;
 
 namespace NorvaVan

@@ -11,27 +11,15 @@ using NorvaVan.Utilities;
 using NorvaVan.VisualElements;
 
 using NorvaVanUtilities;
-using NorvaVanUtilities.analytics;
-using NorvaVanUtilities.json;
-using NorvaVanUtilities.thrift.RemoteCopy;
 
 
 using System.Windows.Forms;
-using NorvaVanUtilities.thrift.GlideClipboard;
 using Application = System.Windows.Forms.Application;
 using CustomWindowLib;
 using System.Windows.Shell;
-using Thrift.Protocol;
 using System.IO.Pipes;
-using Thrift.Transport;
 using Microsoft.Win32;
-using NorvaVanUtilities.services;
 
-using Clipboard_Service;
-using Communications;
-using NorvaVan.Controls;
-using Thrift;
-using NorvaVan.promotions;
 using Newtonsoft.Json;
 
 namespace NorvaVan

@@ -18,7 +18,6 @@ using Microsoft.Win32;
 using NorvaVan.Utilities;
 using NorvaVan.Server;
 using System.Windows.Documents;
-using NorvaVan.Controls;
 using System.Drawing;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
@@ -423,7 +422,7 @@ namespace NorvaVan
 
                 do
                 {
-                    Thread.Sleep(Constants.SEC_IN_MS * 2);
+                    Thread.Sleep((int)(Constants.SEC_IN_MS * 2));
                 } while (!App.L_Resource.isHPSA_ServiceRunning());  // do While servce starting
 
                 // The null-conditional operator covers the case where the timer has not been
@@ -747,7 +746,7 @@ namespace NorvaVan
         {
             if (updateNotificationSeen == false)
             {
-                await Task.Run(() => Thread.Sleep(Constants.SEC_IN_MS * 2));
+                await Task.Run(() => Thread.Sleep((int)(Constants.SEC_IN_MS * 2)));
                 updateUIForUpdateNotification(!updateNotificationSeen);
                 Tip5.UpdateTip(true);
                 m_GlideToolTipManager.ShowToolTip(Tip5);

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Globalization;
 using CustomWindowLib;
-using NorvaVan.Utilities.Updates;
 
 namespace NorvaVan
 {

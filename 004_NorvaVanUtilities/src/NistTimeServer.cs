@@ -31,11 +31,9 @@ namespace NorvaVanUtilities
             if ((webResponse as HttpWebResponse)?.StatusCode == HttpStatusCode.OK)
             {
                 var webResponseStream = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
-                // Takes the first digit run in the body as milliseconds; dividing by 1000 and then
-                // calling AddMilliseconds scales it by one thousandth, so 1,700,000,000,000
-                // becomes about 1,700,000,000 ms.
+                // Takes the first digit run in the body as milliseconds since 1970, in seconds here.
                 Double unixStyleTime = Convert.ToInt64(Regex.Match(webResponseStream, @"\d+").Value) / 1000.0;
-                currentTimeFromTimeServer = new System.DateTime(1970, 1, 1).AddMilliseconds(unixStyleTime);
+                currentTimeFromTimeServer = new System.DateTime(1970, 1, 1).AddSeconds(unixStyleTime);
             }
             return currentTimeFromTimeServer;
         }

@@ -48,6 +48,33 @@ namespace NorvaVan.Properties {
         }
         
         /// <summary>
+        ///   Looks up the message logged once the main window has loaded.
+        /// </summary>
+        internal static string ApplicationLoadedMessage {
+            get {
+                return ResourceManager.GetString("ApplicationLoadedMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the message a debug build logs once the main window has loaded.
+        /// </summary>
+        internal static string ApplicationLoadedDebugMessage {
+            get {
+                return ResourceManager.GetString("ApplicationLoadedDebugMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up the message logged when the main window's initialization has finished.
+        /// </summary>
+        internal static string ApplicationLoaded_Post_InitializationDebugMessage {
+            get {
+                return ResourceManager.GetString("ApplicationLoaded_Post_InitializationDebugMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up the localized English acknowledgement string.
         /// </summary>
         internal static string EN_Acknowledgement {

@@ -8,8 +8,6 @@ using Win32 = Microsoft.Win32;
 using Newtonsoft.Json;
 
 using NorvaVan.Utilities;
-using NorvaVan.Alreza.ServerCommunication;
-using NorvaVan.ServerCommunication;
 using log4net;
 
 using NorvaVanUtilities;

@@ -1,4 +1,3 @@
-using NorvaVan.Controls;
 using log4net;
 using Newtonsoft.Json;
 using System;
@@ -12,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using NorvaVan.Properties;
+using NorvaVanUtilities.util;
 
 namespace NorvaVan.Utilities
 {

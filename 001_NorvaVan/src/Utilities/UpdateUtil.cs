@@ -133,7 +133,7 @@ namespace NorvaVan.Utilities
             return false;
         }
 
-        private static bool isProcessRunning(string nameSubstring)
+        public static bool isProcessRunning(string nameSubstring)
         {
             // Matches on a substring, so any process whose name contains the text counts.
             return Process.GetProcesses().Any(p => p.ProcessName.Contains(nameSubstring));

@@ -103,7 +103,36 @@ namespace NorvaVan.Utilities
         private enum Alignment { Bottom, Top, Left, Right }
 
         [DllImport("user32.dll")]
-        private static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+        public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool PostMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        private static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out int lpdwProcessId);
+
+        /// <summary>
+        /// True when the foreground window belongs to this process.
+        /// </summary>
+        public static bool ApplicationIsActivated()
+        {
+            IntPtr activatedHandle = GetForegroundWindow();
+            if (activatedHandle == IntPtr.Zero)
+            {
+                return false;
+            }
+            int activeProcessId;
+            GetWindowThreadProcessId(activatedHandle, out activeProcessId);
+            return activeProcessId == System.Diagnostics.Process.GetCurrentProcess().Id;
+        }
 
         [DllImport("Shell32", SetLastError = true)]
         private static extern int Shell_NotifyIconGetRect([In]ref NOTIFYICONIDENTIFIER identifier, out RECT iconLocation);

@@ -1,5 +1,3 @@
-using NorvaVan.Utilities.Logging;
-using NorvaVan.Utilities.Windows;
 
 namespace NorvaVan.Utilities
 {
