@@ -29,7 +29,7 @@ namespace NorvaVanUtilities
                     // Framework; a declined elevation prompt throws and returns false.
                     startInfo.Verb = "runas";
                 }
-                
+                startInfo.Arguments = args;
                 process.StartInfo = startInfo;
 
                 process.Start();
