@@ -1,3 +1,4 @@
+using NorvaVan;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

@@ -80,5 +80,30 @@ namespace NorvaVan
         private void ClosePopup(object sender, MouseButtonEventArgs e)
         {
         }
+
+        /// <summary>
+        /// The text this tip had before it was turned into the update notice; null while it is not.
+        /// </summary>
+        private string m_ownTipText;
+
+        /// <summary>
+        /// Turns this tip into the update notice (true) or gives it back its own text (false).
+        /// </summary>
+        public void UpdateTip(bool update)
+        {
+            if (update)
+            {
+                if (m_ownTipText == null)
+                {
+                    m_ownTipText = TipText;
+                }
+                TipText = App.L_Resource.getString("UPDATE_TIP");
+            }
+            else if (m_ownTipText != null)
+            {
+                TipText = m_ownTipText;
+                m_ownTipText = null;
+            }
+        }
     }
 }

@@ -78,7 +78,7 @@ namespace NorvaVan
         {
             try
             {
-                System.Diagnostics.Process.Start("https://web.example" + RedirectorHelper.getRedirectUrl(RedirectorHelper.glide_endpoints.help)); 
+                System.Diagnostics.Process.Start("https://" + RedirectorHelper.getRedirectUrl(RedirectorHelper.glide_endpoints.help)); 
             }
             catch (Exception ex)
             {

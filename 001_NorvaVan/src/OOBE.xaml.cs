@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using NorvaVan.Utilities;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Globalization;
 using CustomWindowLib;
 
@@ -49,6 +50,11 @@ namespace NorvaVan
             {
                 NorvaVan.Utilities.GlideClipboard.Tracker().windowViewed(NorvaVan.Utilities.screens.welcome);
             });
+        }
+
+        private void Close_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            (DataContext as OOBEModelMain).CloseWindow();
         }
 
         private void NoInternetSpin_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

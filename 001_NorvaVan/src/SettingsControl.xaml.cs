@@ -44,6 +44,25 @@ namespace NorvaVan
 			};
         }
 
+        /// <summary>
+        /// In test mode the version line also shows the configuration the program runs with: the
+        /// user and device IDs and the updater's URL. Callers may be off the UI thread.
+        /// </summary>
+        public void showConfiguration()
+        {
+            if (!testMode)
+            {
+                return;
+            }
+            var settings = App.GetSettings();
+            string configuration = string.Format(App.L_Resource.getString("CONFIGURATION"), settings.UserID, settings.DeviceID, settings.UpdaterUrl);
+            m_log.Debug("Configuration : " + configuration);
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                this.Version.Text = string.Format(App.L_Resource.getString("VERSION"), AssemblyInfoUtil.Version) + Environment.NewLine + configuration;
+            }));
+        }
+
         int versionClickCount = 0;
 
         /// <summary>

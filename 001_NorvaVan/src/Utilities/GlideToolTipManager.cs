@@ -86,6 +86,18 @@ namespace NorvaVan.Utilities
                 m_TootlTips[m_currentIndex].Visibility = Visibility.Collapsed;
             }
         }
+        /// <summary>
+        /// Shows one tip on its own, outside the sets: the tip showing now is hidden, and the next
+        /// ShowNext or DismissAll ends with it.
+        /// </summary>
+        public void ShowToolTip(GlideToolTip tip)
+        {
+            HideCurrent();
+            m_currentIndex = m_TootlTips.IndexOf(tip);
+            m_endIndex = m_currentIndex;
+            ShowCurrent();
+        }
+
         public void ShowCurrent()
         {
             

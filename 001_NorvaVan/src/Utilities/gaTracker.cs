@@ -545,7 +545,7 @@ namespace NorvaVan.Utilities
             {
                 // A missing installation is also reported as a non-fatal exception, as well as the
                 // event.
-                sendException(GlideClipboard.error_codes.HPSAUninstalled);
+                sendException(GlideClipboard.error_codes.DORDALIOUninstalled);
             }
         }
 
@@ -580,6 +580,49 @@ namespace NorvaVan.Utilities
             string category = gv.baz(18902);
             string label = isForced ? gv.baz(19066) : gv.baz(19028);
             sendEvent(category, gv.baz(19074), label, 0);
+        }
+
+        /// <summary>
+        /// sends that the updater's analysis has finished, in the update events' category
+        /// </summary>
+        public void analysisComplete()
+        {
+            sendEvent(gv.baz(18499), "AnalysisComplete", string.Empty, 0);
+        }
+
+        /// <summary>
+        /// sends the update button's click as a button click on the current screen
+        /// </summary>
+        public void userClickUpdate()
+        {
+            sendButtonClick(button_action.UpdateNowClicked);
+        }
+
+        /// <summary>
+        /// sends that the storage-full notice moved on to its clear confirmation
+        /// </summary>
+        public void diskFullDialogDisplayed()
+        {
+            sendUserActionException(user_exception_actions.ClearCanvas, GlideClipboard.error_codes.NotEnoughSpace);
+        }
+
+        /// <summary>
+        /// checks whether a network connection is up, sends the result as the internet check and
+        /// returns it
+        /// </summary>
+        public bool isUserConnectedToInternet()
+        {
+            bool hasInternet = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+            sendInternetCheck(hasInternet);
+            return hasInternet;
+        }
+
+        /// <summary>
+        /// sends the update badge event when the periodic check has found an update
+        /// </summary>
+        public void updateBadge()
+        {
+            sendEvent(gv.baz(18499), gv.baz(18783), gv.baz(18693), 0);
         }
 
         /// <summary>

@@ -1,0 +1,10 @@
+namespace NorvaVan.Utilities
+{
+    /// <summary>
+    /// States of the app settings that ClippyBoard.ShowProgressBar shows.
+    /// </summary>
+    public enum status_appsettings
+    {
+        REFRESHING
+    };
+}
