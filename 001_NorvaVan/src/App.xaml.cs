@@ -9,6 +9,7 @@ using System.Resources;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using WindowsNativeMethod = NorvaVan.Utilities.WindowsNativeMethod;
 
 namespace NorvaVan
 {

@@ -99,7 +99,7 @@ namespace NorvaVan
                 await OpenPairDevicePanel("");
                 // Pairing runs in the background without being awaited, so the button handler
                 // returns as soon as the panel has opened.
-                Task.Run(() => HotCipCommandPairDevice());
+                Task.Run(() => pairMode());
             }
         }
 
@@ -162,7 +162,7 @@ namespace NorvaVan
             }
 
             // The received-from notice is shown unless the saved window state is Maximized.
-            if (!WindowStates.Maximized.ToString().Equals(this.UserSettings.WindowState))
+            if (!WindowMode.Maximized.ToString().Equals(this.UserSettings.WindowState))
             {
                 ShowClipReceivedFrom(clip.device_name);
             }

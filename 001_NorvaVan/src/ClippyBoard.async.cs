@@ -48,13 +48,13 @@ namespace NorvaVan
                 //remove
                 foreach (PairedInfo pinfo in deviceUpdates.removed)
                 {
-                    await unpairDevice(pinfo);
+                    await unpairedEvent(pinfo);
                 }
 
                 //add
                 foreach (PairedInfo pinfo in deviceUpdates.added)
                 {
-                    await showDeviceConfirm(pinfo);
+                    await updateDevicesForUI(pinfo);
                 }
             }
         }
@@ -63,9 +63,9 @@ namespace NorvaVan
         {
             //log the initilization
 #if DEBUG
-            m_log.Debug(Resources.ApplicationLoadedDebugMessage);
+            m_log.Debug(Properties.Resources.ApplicationLoadedDebugMessage);
 #else            
-            m_log.Debug(Resources.ApplicationLoadedMessage);
+            m_log.Debug(Properties.Resources.ApplicationLoadedMessage);
 #endif
 
             //set loaded flag
@@ -130,7 +130,7 @@ namespace NorvaVan
             {
                 pairControl.pollWifi(true);
                 await NetworkStateUpdate(string.Empty);
-                Task.Run(() => bootDevice());
+                Task.Run(() => startServerConnection());
             }
 
             //set
@@ -142,7 +142,7 @@ namespace NorvaVan
             // Register for network status change notification
             m_NetworkListManager = new NetworkListManagerWrapper();
 
-            m_log.Debug(Resources.ApplicationLoaded_Post_InitializationDebugMessage);
+            m_log.Debug(Properties.Resources.ApplicationLoaded_Post_InitializationDebugMessage);
         }
 
         async private void sleepTime()

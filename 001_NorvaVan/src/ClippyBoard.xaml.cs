@@ -132,36 +132,6 @@ namespace NorvaVan
         private bool gettingHPSA;
         #endregion
 
-        #region layout elements
-        internal ClippyBoard ClipWindow;
-        internal System.Windows.Controls.Grid RootGrid;
-        internal System.Windows.Controls.Grid ClipGrid;
-        internal ErrorControl errorMessage;
-        internal BlueMoonControl diskFullMessage;
-        internal NetworkDiscoverabilityControl networkDiscoverabilityControl;
-        internal System.Windows.Controls.Grid CanvasGrid;
-        internal System.Windows.Controls.ListView ClipPanel;
-        internal GlideToolTip Tip1;
-        internal GlideToolTip Tip2;
-        internal GlideToolTip Tip3;
-        internal GlideToolTip Tip4;
-        internal GlideToolTip Tip5;
-        internal UpdateControl updateControl;
-        internal DragOverlay Overlay;
-        internal System.Windows.Controls.Grid EmptyCanvas;
-        internal HeaderControl headerControl;
-        internal System.Windows.Controls.StackPanel Row1Panel;
-        internal PairControl pairControl;
-        internal MobileAppsControl appsControl;
-        internal System.Windows.Controls.Grid EntryGrid;
-        internal System.Windows.Controls.Image AddClipLabel;
-        internal System.Windows.Controls.TextBox AddNew;
-        internal SettingsControl SettingsView;
-        internal System.Windows.Controls.StackPanel DevicePanel;
-        internal System.Windows.Controls.Label Devices;
-        internal System.Windows.Controls.StackPanel DeviceStack;
-        #endregion
-
         public ClipControlCollection<ClipControl> mClipTypeCollection
         {
             get { return _mClipTypeCollection; }
@@ -216,6 +186,7 @@ namespace NorvaVan
             setupHeaderControlEvents();
 
             setupGlideToolTipManager();
+            setupActivityTimer();
 
 		    // The canvas is suspended before the dictionaries and handlers below are set up.
 		    suspendCanvasForEntry();
@@ -273,6 +244,7 @@ namespace NorvaVan
             TaskbarInfo.PositionWindow();
 
             m_NetChangeHlr = new NetworkChangeHandler(new EventHandler(networkSummaryChanged));
+            GeoMapping.L_NetPoller.ConnectivityRead += NetworkConnectivityChanged;
 
 
             m_log.Debug(StringDecoder.Decode(32742));
@@ -592,7 +564,7 @@ namespace NorvaVan
             hideCanvasMenu();
 
             diskFullMessage.Visibility = Visibility.Collapsed;
-            Task.Run(ProcessCMActions.clearClipboardClips);
+            Task.Run(ClearClipboardClicked);
         }
 
         private void OnBackClicked(object sender, MouseButtonEventArgs e)
@@ -626,7 +598,8 @@ namespace NorvaVan
         /// <summary>
         /// Settings are saved before the window is hidden, and the clips and device list before the
         /// icon is disposed. m_notifyIcon is null afterwards, so nothing may use it once exit has
-        /// started. Logs are uploaded last.
+        /// started. Logs are uploaded last, then the application shuts down (it runs with
+        /// ShutdownMode OnExplicitShutdown).
         /// </summary>
         private void exitApp(screens source)
         {
@@ -648,6 +621,7 @@ namespace NorvaVan
 
 	        m_log.Debug(StringDecoder.Decode(30945));
 			LogUploader.forceLogUpload();  // upload logs on exit
+            Application.Current.Shutdown();
         }
 
         /// <summary>
@@ -755,8 +729,8 @@ namespace NorvaVan
             }
         }
         /// <summary>
-        /// Raised on a thread-pool thread, not the UI thread. This handler also calls
-        /// checkForUpdateNotification, which changes UI elements.
+        /// Raised on a thread-pool thread, not the UI thread. checkForUpdateNotification changes UI
+        /// elements, so it is queued on the dispatcher.
         /// </summary>
         private void checkForUpdatesTimer_Elapsed_void(object sender, ElapsedEventArgs e)
         {
@@ -787,7 +761,7 @@ namespace NorvaVan
                         m_log.Debug(StringDecoder.Decode(31041));
                 }
             }
-            checkForUpdateNotification(UpdateInfo.forced);
+            Dispatcher.BeginInvoke(new Action(() => checkForUpdateNotification(UpdateInfo.forced)));
         }
 
         /// <summary>

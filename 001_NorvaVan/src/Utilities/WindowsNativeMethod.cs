@@ -238,14 +238,15 @@ namespace NorvaVan.Utilities
             double right = taskbar.Position.Right;
             double bottom = taskbar.Position.Bottom;
             // Alignment.Bottom has value 0, so this branch covers both top and bottom taskbars and
-            // returns their thickness; side taskbars return their width.
+            // returns their thickness; side taskbars return their width. Both are divided by the
+            // scale, so they come back in WPF units like the work area they are taken from.
             if (taskbar.Alignment == Alignment.Top || (int)taskbar.Alignment == 0)
             {
-                return Math.Abs(top - bottom);
+                return Math.Abs(top - bottom) / ratio;
             }
             else
             {
-                return Math.Abs(left - right);
+                return Math.Abs(left - right) / ratio;
             }
         }
 
