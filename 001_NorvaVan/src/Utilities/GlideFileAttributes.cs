@@ -11,6 +11,9 @@ namespace NorvaVan.Utilities
             type = gv.baz(31620);
         }
 
+        // The key of the size in ToDictionary's result, which is named after the property.
+        public const string FILE_SIZE = nameof(size);
+
         [JsonProperty]
         public string size { set; get; }
         [JsonProperty]
