@@ -7,6 +7,7 @@ using System.Net.Http;
 
 using NorvaVan.Dialogs;
 using NorvaVan.Properties;
+using NorvaVan.Server;
 using NorvaVan.Utilities;
 using NorvaVan.VisualElements;
 
@@ -74,7 +75,7 @@ namespace NorvaVan
         async private Task OnPost()
         {
             //finish the registration process.
-            await processPairCall(PairCall.Post);
+            await SendRecvAsync(PairCall.Post);
             // Runs only after the Post pair call completes, so registration is never finished
             // before it.
             finishRegistration();

@@ -90,6 +90,15 @@ namespace NorvaVan.Server {
             m_devicesChanged(dc);
         }
 
+        public async Task<string> sendRequest(string url, string request) {
+            m_log.Debug(LOG_MESSAGES.MSG_SERVER_CONNECTION_SEND_REQUEST + url);
+
+            using (var client = new System.Net.Http.HttpClient()) {
+                var response = await client.PostAsync(url, new System.Net.Http.StringContent(request, System.Text.Encoding.UTF8, "application/json"));
+                return await response.Content.ReadAsStringAsync();
+            }
+        }
+
         public GlideActivityChangedDelegate GlideActivityChangedHandler
         {
             // Setting adds to the invocation list rather than replacing it; assigning the same
