@@ -270,7 +270,7 @@ namespace NorvaVan
             appUpdater = App.L_Resource.getUpdater();
             // The completion handler is attached before the analysis starts, so a fast completion
             // is not missed.
-            appUpdater.RunAnalaysisComplete += new EventHandler(analaysisCompleted);
+            appUpdater.RunAnalaysisComplete += new EventHandler(analysisComplete);
             appUpdater.RunAnalaysis(1);
             analaysisRunning = true;
         }

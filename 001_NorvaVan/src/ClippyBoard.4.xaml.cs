@@ -93,7 +93,7 @@ namespace NorvaVan
             // update replaces the entry instead of adding a second one.
             if (!String.Equals(pairedInfo.device_type, "hpc"))
             {
-                await removeDeviceForUI(pairedInfo.device_id);
+                await deleteDeviceForUI(pairedInfo.device_id);
                 createDevice(pairedInfo);
             }
         }
@@ -113,7 +113,7 @@ namespace NorvaVan
             pairInfo.sandbox_location = Constants.GetSandboxDirectory();
             pairInfo.pair_mode = false;
             m_log.Debug("User ID is : " + pairInfo.user_id);
-            pairInfo.pipe = Named_Pipe.PipeName;             
+            pairInfo.pipe = NorvaVan.Utilities.GlidepipeConnectionUtil.PipeName;             
             // This calls the synchronous overload without awaiting it, so the method returns once
             // the request thread starts.
             SendRecvAsync(type, pairInfo);
@@ -131,7 +131,7 @@ namespace NorvaVan
                     result.requestObj = obj as PairInfo;
                     // Reading task.Result blocks only this worker thread; any exception it throws
                     // ends only this thread.
-                    Task<string> task = m_ServerConnection.sendRequest(NorvaVan.Utilities.Constants.PairURL, obj as string);                        
+                    Task<string> task = m_ServerConnection.sendRequest(NorvaVan.Utilities.Constants.PAIR_POST_URL, obj as string);                        
                     result.resultObj = task.Result;
                 }
                 catch { }
@@ -155,7 +155,7 @@ namespace NorvaVan
             pairInfo.sandbox_location = Constants.GetSandboxDirectory();
             // Pair mode sends the pairing device type with an empty MAC address and name.
             pairInfo.pair_mode = true;
-            pairInfo.pipe = Named_Pipe.PipeName;
+            pairInfo.pipe = NorvaVan.Utilities.GlidepipeConnectionUtil.PipeName;
             pairInfo.user_id = System.Security.Principal.WindowsIdentity.GetCurrent().User.ToString();
             SendRecvAsync(PairCall.Put, pairInfo);
         }
@@ -164,16 +164,15 @@ namespace NorvaVan
         {
             // deletePaired below runs for every device type, including "hpc".
             if (!String.Equals(pairedInfo.device_type, "hpc"))
-                await removeDeviceForUI(pairedInfo.device_id);
+                await deleteDeviceForUI(pairedInfo.device_id);
             deletePaired(pairedInfo);
         }
 
         private async Task deleteDeviceForUI(string device_id)
         {
-            // The indexer throws KeyNotFoundException if device_id is missing from either
-            // dictionary.
-            PairedControl pairedControl = pairedControlDictionary[device_id];
-            DeviceControl deviceControl = deviceControlDictionary[device_id];
+            // A device with no entry on the board, such as a new one, has nothing to remove.
+            pairedControlDictionary.TryGetValue(device_id, out PairedControl pairedControl);
+            deviceControlDictionary.TryGetValue(device_id, out DeviceControl deviceControl);
             if (deviceControl != null && pairedControl != null)
             {
                 await this.Dispatcher.BeginInvoke(DispatcherPriority.Normal,
@@ -181,7 +180,7 @@ namespace NorvaVan
                     {
                         DeviceStack.Children.Remove(deviceControl);
                         SettingsView.DeviceStack.Children.Remove(pairedControl);
-                        deviceControlDictionary.Remove(pairedControl.Header.Text);                        
+                        deviceControlDictionary.Remove(device_id);                        
                         pairedControlDictionary.Remove(device_id);
                     }));
             }

@@ -26,6 +26,8 @@ namespace NorvaVan.Utilities
         public bool pair_mode { get; set; }
         [JsonProperty]
         public String sandbox_location { get; set; }
+        [JsonProperty]
+        public PairCall type { get; set; }
 
         public PairInfo()
         {

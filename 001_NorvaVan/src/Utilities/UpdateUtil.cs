@@ -66,10 +66,13 @@ namespace NorvaVan.Utilities
         public static string HPSAWindowsServiceProcessName = "HPSystemAnalysisService";
         public static string HPSAWindowsServiceExeName = @"HPSystemAnalysisService/HPSA_Service.exe";
         public static string HPSFAnalysisParameters = @"-ForceAnalysisNow";
+        public static string HPSADownloadURL = "https://support.example/hpsa";
         public struct updateInfo
         {
             public bool forced;
             public bool available;
+            // the update the check read; null when none was found
+            public UpdateJson update;
         };
 
         private static int HPSA_UPDATE_SCAN_ERROR = 999;
@@ -107,6 +110,7 @@ namespace NorvaVan.Utilities
                 // Any parsed response counts as available, whatever its target version.
                 info.available = true;
                 info.forced = ret.force;
+                info.update = ret;
             }
             return info;
         }
