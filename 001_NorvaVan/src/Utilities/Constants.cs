@@ -27,6 +27,10 @@ namespace NorvaVan.Utilities
         public static string CLIP_POST_URL = "https://sync.example/api/1/clip";
         public static string INFO_URL = "https://sync.example/api/1";
 
+        // Device types in pair calls: this PC, and the pairing slot it opens for a phone
+        public static string MY_DEVICE_TYPE = "hpc";
+        public static string PAIR_DEVICE_TYPE = "hpc_pair";
+
 
         // File max size
         public static double MAX_FILE_SIZE_DEFAULT = 30.0; 
@@ -40,8 +44,19 @@ namespace NorvaVan.Utilities
         public static double HOUR_IN_MS = MIN_IN_MS * 60;
         public static double DAY_IN_MS = HOUR_IN_MS * 24;
 
+        // How long after a first-use update analysis the board opens itself
+        public static double DASHBOARD_OPEN_TIME_MS = SEC_IN_MS * 5;
+
         public static int MAX_DEVICE_LIMIT = 6;
         public static double IDLE_TIME_OUT_SECONDS = 300.0; // 5 minutes
+
+        // A dropped file's clip type: the type a file clip carries, as GlideFileAttributes sets it
+        // and OnClipReceived compares it.
+        public static string CLIP_TYPE_DRAG = gv.baz(31620);
+
+        // The dtype values WebUtil.GetDType gives audio and video files.
+        public static string DEVICE_TYPE_MUSIC = "music";
+        public static string DEVICE_TYPE_VIDEO = "video";
 
         #region Types
 
