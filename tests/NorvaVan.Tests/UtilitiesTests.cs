@@ -3,8 +3,6 @@ using NorvaVanUtilities;
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -18,33 +16,18 @@ namespace NorvaVan.Tests
         // Points the time service at a server on a free port of 127.0.0.1 that gives this one answer.
         private static async Task<double> DeltaFrom(HttpStatusCode status, string body)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
             string savedApi = Constants.NistTimeAPI;
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            try
+            using (var server = new LocalServer(status, body))
             {
-                Constants.NistTimeAPI = "http://127.0.0.1:" + port + "/api/time";
-                var answer = listener.GetContextAsync().ContinueWith(request =>
+                try
                 {
-                    var response = request.Result.Response;
-                    byte[] bytes = Encoding.UTF8.GetBytes(body);
-                    response.StatusCode = (int)status;
-                    response.ContentLength64 = bytes.Length;
-                    response.OutputStream.Write(bytes, 0, bytes.Length);
-                    response.Close();
-                });
-                return await NistTimeServer.getTimeDelta();
-            }
-            finally
-            {
-                Constants.NistTimeAPI = savedApi;
-                listener.Close();
+                    Constants.NistTimeAPI = server.Url + "/api/time";
+                    return await NistTimeServer.getTimeDelta();
+                }
+                finally
+                {
+                    Constants.NistTimeAPI = savedApi;
+                }
             }
         }
 
