@@ -307,11 +307,16 @@ namespace NorvaVan
         }
 
         /// <summary>
-        /// Marks the sending device's badge.
+        /// Marks the sending device's badge. The clip names its device, and the board keeps its
+        /// devices by id.
         /// </summary>
         private void ShowClipReceivedFrom(string deviceName)
         {
-            updateBadge(deviceName);
+            string deviceKey = deviceControlDictionary.FirstOrDefault(entry => entry.Value.device.name == deviceName).Key;
+            if (deviceKey != null)
+            {
+                updateBadge(deviceKey);
+            }
         }
 
         #endregion
