@@ -1,9 +1,8 @@
 // Stand-in for the Google Analytics SDK for Windows (GoogleAnalytics.Core), holding only what
-// NorvaVan's gaTracker uses. A tracker builds each hit as the Measurement Protocol names its fields
-// and hands it to GAServiceManager, which takes the hits and sends nothing: dispatching drops them.
+// NorvaVan's gaTracker uses. It is a plain stand-in for the analytics service: a tracker takes
+// each hit and sends nothing.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace GoogleAnalytics.Core
 {
@@ -21,11 +20,6 @@ namespace GoogleAnalytics.Core
         public int Width { get; private set; }
 
         public int Height { get; private set; }
-
-        public override string ToString()
-        {
-            return Width.ToString(CultureInfo.InvariantCulture) + "x" + Height.ToString(CultureInfo.InvariantCulture);
-        }
     }
 
     /// <summary>
@@ -45,16 +39,14 @@ namespace GoogleAnalytics.Core
     }
 
     /// <summary>
-    /// Makes one tracker per property ID; opting the app out stops every tracker's hits.
+    /// Makes one tracker per property ID.
     /// </summary>
     public class TrackerManager
     {
-        private readonly PlatformInfoProvider m_platformInfo;
         private readonly Dictionary<string, Tracker> m_trackers = new Dictionary<string, Tracker>();
 
         public TrackerManager(PlatformInfoProvider platformInfoProvider)
         {
-            m_platformInfo = platformInfoProvider;
         }
 
         public bool AppOptOut { get; set; }
@@ -64,7 +56,7 @@ namespace GoogleAnalytics.Core
             Tracker tracker;
             if (!m_trackers.TryGetValue(propertyId, out tracker))
             {
-                tracker = new Tracker(propertyId, m_platformInfo, this);
+                tracker = new Tracker();
                 m_trackers.Add(propertyId, tracker);
             }
             return tracker;
@@ -72,21 +64,12 @@ namespace GoogleAnalytics.Core
     }
 
     /// <summary>
-    /// Builds the hits of one property. Custom dimensions and metrics and the session flags go with
-    /// the next hit only.
+    /// Takes the hits of one property; none is sent.
     /// </summary>
     public class Tracker
     {
-        private readonly string m_propertyId;
-        private readonly PlatformInfoProvider m_platformInfo;
-        private readonly TrackerManager m_manager;
-        private readonly Dictionary<string, string> m_nextHitFields = new Dictionary<string, string>();
-
-        internal Tracker(string propertyId, PlatformInfoProvider platformInfo, TrackerManager manager)
+        internal Tracker()
         {
-            m_propertyId = propertyId;
-            m_platformInfo = platformInfo;
-            m_manager = manager;
         }
 
         public string AppName { get; set; }
@@ -103,111 +86,43 @@ namespace GoogleAnalytics.Core
 
         public void SetCustomDimension(int index, string value)
         {
-            m_nextHitFields["cd" + index.ToString(CultureInfo.InvariantCulture)] = value;
         }
 
         public void SetCustomMetric(int index, long value)
         {
-            m_nextHitFields["cm" + index.ToString(CultureInfo.InvariantCulture)] = value.ToString(CultureInfo.InvariantCulture);
         }
 
         public void SetStartSession(bool value)
         {
-            setSessionControl(value, "start");
         }
 
         public void SetEndSession(bool value)
         {
-            setSessionControl(value, "end");
         }
 
         public void SendView(string screenName)
         {
-            send("screenview", new Dictionary<string, string> { { "cd", screenName } });
         }
 
         public void SendEvent(string category, string action, string label, long value)
         {
-            send("event", new Dictionary<string, string>
-            {
-                { "ec", category }, { "ea", action }, { "el", label }, { "ev", value.ToString(CultureInfo.InvariantCulture) }
-            });
         }
 
         public void SendException(string description, bool isFatal)
         {
-            send("exception", new Dictionary<string, string> { { "exd", description }, { "exf", isFatal ? "1" : "0" } });
         }
 
         public void SendTiming(TimeSpan time, string category, string variable, string label)
         {
-            send("timing", new Dictionary<string, string>
-            {
-                { "utc", category }, { "utv", variable }, { "utl", label },
-                { "utt", ((long)time.TotalMilliseconds).ToString(CultureInfo.InvariantCulture) }
-            });
-        }
-
-        private void setSessionControl(bool value, string control)
-        {
-            if (value)
-            {
-                m_nextHitFields["sc"] = control;
-            }
-            else if (m_nextHitFields.ContainsKey("sc") && m_nextHitFields["sc"] == control)
-            {
-                m_nextHitFields.Remove("sc");
-            }
-        }
-
-        private void send(string hitType, Dictionary<string, string> hitFields)
-        {
-            Dictionary<string, string> hit = new Dictionary<string, string>
-            {
-                { "v", "1" }, { "tid", m_propertyId }, { "t", hitType }, { "cid", m_platformInfo.AnonymousClientId },
-                { "uid", UserId }, { "an", AppName }, { "av", AppVersion }, { "cm", CampaignMedium }, { "cs", CampaignSource },
-                { "ua", m_platformInfo.UserAgent }, { "ul", m_platformInfo.UserLanguage }
-            };
-            if (IsAnonymizeIpEnabled)
-            {
-                hit["aip"] = "1";
-            }
-            if (m_platformInfo.ScreenResolution.HasValue)
-            {
-                hit["sr"] = m_platformInfo.ScreenResolution.Value.ToString();
-            }
-            if (m_platformInfo.ViewPortResolution.HasValue)
-            {
-                hit["vp"] = m_platformInfo.ViewPortResolution.Value.ToString();
-            }
-            foreach (KeyValuePair<string, string> field in m_nextHitFields)
-            {
-                hit[field.Key] = field.Value;
-            }
-            m_nextHitFields.Clear();
-            foreach (KeyValuePair<string, string> field in hitFields)
-            {
-                hit[field.Key] = field.Value;
-            }
-
-            // An opted-out app makes no hits at all.
-            if (!m_manager.AppOptOut)
-            {
-                GAServiceManager.Current.SendHit(hit);
-            }
         }
     }
 
     /// <summary>
-    /// The queue between the trackers and the service. A negative DispatchPeriod holds the hits
-    /// until Dispatch is called; otherwise each hit is dispatched as it comes. Dispatching sends
-    /// nothing here: the hits are dropped.
+    /// The dispatch of the hits to the service, which sends nothing here.
     /// </summary>
     public class GAServiceManager
     {
         private static readonly GAServiceManager s_current = new GAServiceManager();
-        private readonly Queue<IDictionary<string, string>> m_hits = new Queue<IDictionary<string, string>>();
-        private readonly object m_lock = new object();
 
         public static GAServiceManager Current
         {
@@ -218,22 +133,6 @@ namespace GoogleAnalytics.Core
 
         public void Dispatch()
         {
-            lock (m_lock)
-            {
-                m_hits.Clear();
-            }
-        }
-
-        internal void SendHit(IDictionary<string, string> hit)
-        {
-            lock (m_lock)
-            {
-                m_hits.Enqueue(hit);
-            }
-            if (DispatchPeriod >= TimeSpan.Zero)
-            {
-                Dispatch();
-            }
         }
     }
 }
