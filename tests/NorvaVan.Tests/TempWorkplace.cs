@@ -6,7 +6,8 @@ using Xunit;
 namespace NorvaVan.Tests
 {
     /// <summary>
-    /// Tests that change the current directory or the environment run alone, never beside another test.
+    /// Tests that change process-wide state (the current directory, the environment, WebUtil's
+    /// timeout, the static URLs) run alone, never beside another test.
     /// </summary>
     [CollectionDefinition(TempWorkplace.Collection, DisableParallelization = true)]
     public class ProcessStateCollection

@@ -11,21 +11,11 @@ using Xunit;
 namespace NorvaVan.Tests
 {
     /// <summary>
-    /// WebUtil's timeout and Constants' URLs are shared static state, so these tests run alone.
-    /// </summary>
-    [CollectionDefinition(LocalServer.Collection, DisableParallelization = true)]
-    public class LocalServerCollection
-    {
-    }
-
-    /// <summary>
     /// An HTTP server on a free port of 127.0.0.1 that answers one request with the given status
     /// and body, and keeps what it was asked.
     /// </summary>
     internal sealed class LocalServer : IDisposable
     {
-        public const string Collection = "Local server";
-
         private readonly HttpListener m_listener = new HttpListener();
 
         public string Url { get; }
@@ -80,7 +70,7 @@ namespace NorvaVan.Tests
         }
     }
 
-    [Collection(LocalServer.Collection)]
+    [Collection(TempWorkplace.Collection)]
     public class WebUtilTests
     {
         [Fact]
@@ -189,7 +179,7 @@ namespace NorvaVan.Tests
         }
     }
 
-    [Collection(LocalServer.Collection)]
+    [Collection(TempWorkplace.Collection)]
     public class GlideClipboardTests
     {
         private static T WithClipUrl<T>(string url, Func<T> job)
