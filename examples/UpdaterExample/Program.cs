@@ -7,8 +7,9 @@ using System.Threading;
 namespace UpdaterExample
 {
     /// <summary>
-    /// Does with the updater plug-in what NorvaVan does: loads HPUpdater.dll, runs the update
-    /// analysis, then checks for and applies the updates of the titles given on the command line.
+    /// Does with the updater plug-in what NorvaVan does: loads HPUpdater.dll when it carries this
+    /// program's key, runs the update analysis, then checks for and applies the updates of the
+    /// titles given on the command line.
     /// </summary>
     class Program
     {
@@ -20,8 +21,15 @@ namespace UpdaterExample
                 return 2;
             }
             IUpdater updater = null;
+            string dll_file_path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HPUpdater.dll");
+            // As FakeUpdater.initUpdater: a file without this program's strong-name key is not loaded.
+            if (!CryptUtil.CheckIfFileHasSamePublicKey(dll_file_path))
+            {
+                Console.WriteLine("HPUpdater.dll is refused: it is not signed with this program's key");
+                return 1;
+            }
             // As FakeUpdater.initUpdater: the first exported type that implements IUpdater.
-            Assembly provider = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HPUpdater.dll"));
+            Assembly provider = Assembly.LoadFrom(dll_file_path);
             foreach (Type type in provider.GetExportedTypes())
             {
                 if (type.GetInterface(typeof(IUpdater).FullName) != null)
