@@ -62,7 +62,7 @@ namespace NorvaVan
         {
             string quote = "\"";
             string Parameters = quote + (networkName ?? string.Empty).Replace("\r", string.Empty).Replace("\n", string.Empty).Replace("\"", "\"\"") + quote;
-            if (await ProcessUtil.StartProcessFromCurrentWorkingDir("cmd.exe", Parameters, true))
+            if (await ProcessUtil.StartProcessFromCurrentWorkingDir(NorvaVanNetworkConfig.Util.GetExecutableName(), Parameters, true))
             {
                 this.Visibility = System.Windows.Visibility.Hidden;
             }

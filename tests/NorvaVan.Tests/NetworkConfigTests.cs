@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace NorvaVan.Tests
@@ -42,6 +43,19 @@ namespace NorvaVan.Tests
                 Run(networks[0]);
                 Assert.False(IsPublic(networks[0]));
                 Assert.All(networks.Skip(1), other => Assert.True(IsPublic(other)));
+            }
+        }
+
+        [Fact]
+        public async Task TurnOnStartsTheConfigProgramBesideTheProgramOnTheNetwork()
+        {
+            using (new TempWorkplace())
+            {
+                string network = Networks()[0];
+                // As the network banner's Turn on, run from the program's folder.
+                Directory.SetCurrentDirectory(System.AppDomain.CurrentDomain.BaseDirectory);
+                Assert.True(await ProcessUtil.StartProcessFromCurrentWorkingDir(NorvaVanNetworkConfig.Util.GetExecutableName(), "\"" + network + "\"", true));
+                Assert.False(IsPublic(network));
             }
         }
 
