@@ -100,7 +100,44 @@ namespace NorvaVan
 
         public async Task SendRecvAsync(PairCall type)
         {
-           
+            PairInfo pairInfo = await buildPairInfo();
+            // This calls the synchronous overload without awaiting it, so the method returns once
+            // the request thread starts.
+            SendRecvAsync(type, pairInfo);
+        }
+
+        /// <summary>
+        /// Makes the pair call and waits for the service's answer, which gives this PC its device
+        /// id and its pairing code.
+        /// </summary>
+        private async Task processPairCall(PairCall type)
+        {
+            PairCallResult result = new PairCallResult();
+            result.requestObj = await buildPairInfo();
+            result.requestObj.type = type;
+            try
+            {
+                result.resultObj = await m_ServerConnection.sendRequest(NorvaVan.Utilities.Constants.PAIR_POST_URL, JsonHelper.Serialize(result.requestObj));
+            }
+            catch (Exception ex)
+            {
+                m_log.Error("processPairCall: " + ex.Message);
+            }
+            if (!result.TakeAnswer(UserSettings))
+            {
+                m_log.Debug("processPairCall: no device id or pairing code in the answer: " + result.resultObj);
+                return;
+            }
+            UserSettings.Save();
+            DeviceID = UserSettings.DeviceID;
+            await Dispatcher.BeginInvoke(new Action(RefreshPairPanel));
+        }
+
+        /// <summary>
+        /// The pair call's request, with this PC's pairing code, device id, address and account.
+        /// </summary>
+        private async Task<PairInfo> buildPairInfo()
+        {
             await m_ServerConnection.startServer();
             DeviceID = UserSettings.DeviceID;
             PairInfo pairInfo = new PairInfo();
@@ -114,10 +151,7 @@ namespace NorvaVan
             pairInfo.pair_mode = false;
             m_log.Debug("User ID is : " + pairInfo.user_id);
             pairInfo.pipe = NorvaVan.Utilities.GlidepipeConnectionUtil.PipeName;             
-            // This calls the synchronous overload without awaiting it, so the method returns once
-            // the request thread starts.
-            SendRecvAsync(type, pairInfo);
-                                   
+            return pairInfo;
      }
         private void SendRecvAsync(PairCall type, PairInfo info)
         {          
@@ -128,7 +162,7 @@ namespace NorvaVan
                 PairCallResult result = new PairCallResult();
                 try
                 {
-                    result.requestObj = obj as PairInfo;
+                    result.requestObj = info;
                     // Reading task.Result blocks only this worker thread; any exception it throws
                     // ends only this thread.
                     Task<string> task = m_ServerConnection.sendRequest(NorvaVan.Utilities.Constants.PAIR_POST_URL, obj as string);                        

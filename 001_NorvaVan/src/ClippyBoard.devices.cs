@@ -88,7 +88,7 @@ namespace NorvaVan
         private async void PairedControl_Disconnect_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             GlideClipboard.Tracker().sendSettingsClicked(settings_action.DisconnectDevice, SettingsView.access);
-            // deviceExists deletes for this PC's id, which otherwise only the pair calls set.
+            // deviceExists deletes for this PC's id, as saved from the Post pair call's answer.
             DeviceID = UserSettings.DeviceID;
             await deviceExists((string)((FrameworkElement)sender).Tag);
         }

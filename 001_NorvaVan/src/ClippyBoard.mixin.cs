@@ -75,7 +75,7 @@ namespace NorvaVan
         async private Task OnPost()
         {
             //finish the registration process.
-            await SendRecvAsync(PairCall.Post);
+            await processPairCall(PairCall.Post);
             // Runs only after the Post pair call completes, so registration is never finished
             // before it.
             finishRegistration();

@@ -33,6 +33,30 @@ namespace NorvaVan.Tests
         }
 
         [Fact]
+        public void PairAnswerGivesThisPcItsDeviceIdAndPairingCode()
+        {
+            var settings = new NorvaVan.Properties.Settings();
+            var result = new PairCallResult { resultObj = "{\"device_id\":\"D1\",\"code\":\"4711\"}" };
+
+            Assert.True(result.TakeAnswer(settings));
+            Assert.Equal("D1", settings.DeviceID);
+            Assert.Equal("4711", settings.PairCode);
+        }
+
+        [Theory]
+        [InlineData("{\"authorization\":\"x\"}")]
+        [InlineData("not json")]
+        [InlineData(null)]
+        public void PairAnswerWithoutThemChangesNothing(string answer)
+        {
+            var settings = new NorvaVan.Properties.Settings { DeviceID = "D0", PairCode = "1234" };
+
+            Assert.False(new PairCallResult { resultObj = answer }.TakeAnswer(settings));
+            Assert.Equal("D0", settings.DeviceID);
+            Assert.Equal("1234", settings.PairCode);
+        }
+
+        [Fact]
         public void PairCallJsonCarriesItsTypeAndThisPcsDetails()
         {
             var info = new PairInfo

@@ -201,7 +201,7 @@ namespace NorvaVan.Tests
         {
             using (var server = new LocalServer(HttpStatusCode.OK, ""))
             {
-                Assert.True(WithClipUrl(server.Url + "/api/1/clip/", () => GlideClipboard.deleteClip("dev1", "c1")));
+                Assert.True(WithClipUrl(server.Url + "/api/1/clip", () => GlideClipboard.deleteClip("dev1", "c1")));
                 Assert.Equal("DELETE", server.Method);
                 Assert.Equal("/api/1/clip/dev1/c1", server.Path);
                 Assert.NotNull(server.Headers["Time-Stamp"]);

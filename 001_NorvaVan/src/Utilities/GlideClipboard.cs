@@ -348,7 +348,7 @@ namespace NorvaVan.Utilities
             try
             {
                 var clipJson = JsonConvert.SerializeObject(clip);
-                string url = Constants.CLIP_POST_URL + device_id;
+                string url = Constants.CLIP_POST_URL + "/" + device_id;
                 var byteArr = UTF8Encoding.UTF8.GetBytes(clipJson);
                 HttpStatusCode HttpCode;
                 // PostData is synchronous, so it runs on the thread pool to keep the caller free.
@@ -368,7 +368,7 @@ namespace NorvaVan.Utilities
         {
             try
             {
-                var url = Constants.CLIP_POST_URL + deviceId + "/" + clip_id;
+                var url = Constants.CLIP_POST_URL + "/" + deviceId + "/" + clip_id;
                 var headers = new WebHeaderCollection();
                 // The header carries the same offset-adjusted epoch seconds used for clip
                 // timestamps.
@@ -558,7 +558,7 @@ namespace NorvaVan.Utilities
                 await m_lock.WaitAsync();
                 locked = true;
                 Settings settings = App.apr();
-                url = Constants.DEVICES_POST_URL + settings.DeviceID;
+                url = Constants.DEVICES_POST_URL + "/" + settings.DeviceID;
 
                 var pis = WebUtil.DownloadType<PairedInfos>(url);
                 if (pis != null && pis.pairedInfos != null)
@@ -597,7 +597,7 @@ namespace NorvaVan.Utilities
                 locked = true;
                 string url;
                 Settings settings = App.apr();
-                url = Constants.CLIP_POST_URL + settings.DeviceID;
+                url = Constants.CLIP_POST_URL + "/" + settings.DeviceID;
 
 
                 var pis = WebUtil.DownloadType<Clips>(url);
