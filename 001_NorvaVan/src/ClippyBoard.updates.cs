@@ -25,12 +25,18 @@ namespace NorvaVan
         }
 
         /// <summary>
-        /// The banner's Update applies the updates. The updater's analysis starts here, and
-        /// analysisComplete takes its result.
+        /// The banner's Update applies the updates, and the update bars get their text. The
+        /// updater's analysis starts here, and analysisComplete takes its result.
         /// </summary>
         private void initializeUpdateControl()
         {
             updateControl.Update.Click += UpdateControl_Update_Click;
+            updateNotificationText.Text = App.L_Resource.getString("UPDATE_NOTIFICATION");
+            progressbarPercentageText.Text = App.L_Resource.getString("UPDATE_INSTALLING");
+            progressbarsummarytext.Text = App.L_Resource.getString("UPDATE_INSTALLING_SUMMARY");
+            postupdateSummarytext.Text = App.L_Resource.getString("UPDATE_FAILED_SUMMARY");
+            successNotificationText.Text = App.L_Resource.getString("UPDATE_SUCCEEDED");
+            failedNotificationText.Text = App.L_Resource.getString("UPDATE_FAILED");
 
             appUpdater.RunAnalaysis(1);
             analaysisRunning = true;

@@ -25,8 +25,6 @@ namespace NorvaVan
         // displays seen at the last display change, for checkDisplayMode
         private int m_displayCount = System.Windows.Forms.SystemInformation.MonitorCount;
 
-        private deviceType m_platformType = deviceType.pc;
-
         #region window state
 
         /// <summary>
@@ -104,7 +102,6 @@ namespace NorvaVan
                     Show();
                     WindowState = WindowState.Normal;
                     changeWindowsSize(state);
-                    GlideClipboard.Tracker().windowViewed(screens.settings);
                     UserSettings.WindowState = WindowMode.Settings.ToString();
                     break;
                 case ViewState.Minimized:
@@ -355,8 +352,7 @@ namespace NorvaVan
         /// </summary>
         private void determinePlatformType()
         {
-            m_platformType = SystemParameters.IsTabletPC ? deviceType.tablet : deviceType.pc;
-            m_log.Debug("platform type: " + m_platformType);
+            m_log.Debug("platform type: " + (SystemParameters.IsTabletPC ? deviceType.tablet : deviceType.pc));
         }
 
         #endregion

@@ -82,27 +82,13 @@ namespace NorvaVan
         }
 
         /// <summary>
-        /// The text this tip had before it was turned into the update notice; null while it is not.
-        /// </summary>
-        private string m_ownTipText;
-
-        /// <summary>
-        /// Turns this tip into the update notice (true) or gives it back its own text (false).
+        /// Turns this tip into the update notice (true).
         /// </summary>
         public void UpdateTip(bool update)
         {
             if (update)
             {
-                if (m_ownTipText == null)
-                {
-                    m_ownTipText = TipText;
-                }
                 TipText = App.L_Resource.getString("UPDATE_TIP");
-            }
-            else if (m_ownTipText != null)
-            {
-                TipText = m_ownTipText;
-                m_ownTipText = null;
             }
         }
     }

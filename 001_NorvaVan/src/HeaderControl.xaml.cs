@@ -11,6 +11,8 @@ namespace NorvaVan
         public HeaderControl()
         {
             InitializeComponent();
+            GlideSettings.Content = App.L_Resource.getString("SETTINGS");
+            GlideExit.Content = App.L_Resource.getString("EXIT");
         }
     }
 }

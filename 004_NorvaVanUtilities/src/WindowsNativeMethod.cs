@@ -12,7 +12,6 @@ namespace NorvaVanUtilities
         [Flags]
         public enum ProcessAccessFlags : uint
         {
-            PROCESS_QUERY_INFORMATION = 0x00000400,
             PROCESS_QUERY_LIMITED_INFORMATION = 0x00001000
         }
 
