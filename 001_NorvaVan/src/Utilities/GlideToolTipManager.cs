@@ -20,6 +20,7 @@ namespace NorvaVan.Utilities
         public void AddToolTip(GlideToolTip tip)
         {
             m_TootlTips.Add(tip);
+            tip.Close.MouseLeftButtonDown += (s, e) => ShowNext();
         }
 
         /// <summary>
