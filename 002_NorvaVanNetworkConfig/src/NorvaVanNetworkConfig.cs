@@ -53,9 +53,8 @@ class ProfileLauncher
             // if mojo or orbit client not open then start Mojo/rcp
             if (!isMojo && !isOrbitClient && File.Exists(orbitApp))
             {
-                // The launched app receives the same joined text argsToString builds, with
-                // "explorer" still first and ", " and ":" added around each later item.
-                System.Diagnostics.Process.Start(orbitApp, argsToString(args));
+                // The launched app receives the same arguments, "explorer" still first, each quoted.
+                System.Diagnostics.Process.Start(orbitApp, "\"" + String.Join("\" \"", args) + "\"");
                 return;
             }
             // remove "explorer" first element in args

@@ -74,14 +74,14 @@ namespace NorvaVan.Tests
         {
             using (var place = new TempWorkplace())
             {
-                place.Script("hpoa.exe", "echo \"$*\" > args.tmp && mv args.tmp hpoa-args.txt");
-                Run("explorer", "a.txt", "b.txt");
+                place.Script("hpoa.exe", "printf '%s|' \"$@\" > args.tmp && mv args.tmp hpoa-args.txt");
+                Run("explorer", "a b.txt", "c.txt");
                 string record = Path.Combine(place.Folder, "hpoa-args.txt");
                 for (int wait = 0; wait < 100 && !File.Exists(record); ++wait)
                 {
                     Thread.Sleep(100);
                 }
-                Assert.Equal("explorer, a.txt:, b.txt:", File.ReadAllText(record).Trim());
+                Assert.Equal("explorer|a b.txt|c.txt|", File.ReadAllText(record));
             }
         }
 
