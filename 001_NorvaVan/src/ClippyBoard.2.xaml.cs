@@ -188,6 +188,7 @@ namespace NorvaVan
 
         private void DisableDiscovery()
         {
+            NetworkChange.NetworkAddressChanged -= NetworkChanged;
             NetworkChange.NetworkAddressChanged += NetworkChanged;
         }
 

@@ -168,7 +168,10 @@ namespace NorvaVan
                     Task<string> task = m_ServerConnection.sendRequest(NorvaVan.Utilities.Constants.PAIR_POST_URL, obj as string);                        
                     result.resultObj = task.Result;
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    m_log.Error("SendRecvAsync: " + ex.Message);
+                }
                 
             })));
 

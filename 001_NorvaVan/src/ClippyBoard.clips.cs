@@ -264,15 +264,6 @@ namespace NorvaVan
         }
 
         /// <summary>
-        /// Clearing from the settings view: reported, then cleared on the server and the board.
-        /// </summary>
-        private void clearAllClips()
-        {
-            LogSendSettings();
-            clearCanvas();
-        }
-
-        /// <summary>
         /// Clears the clips on the server off the UI thread, then the board on it; if the server
         /// did not clear them, the board keeps them and the failure is shown.
         /// </summary>

@@ -91,18 +91,22 @@ namespace NorvaVan
             if (!mInitializingService)
             {
                 mInitializingService = true;
+                try
+                {
+                    //start the server
+                    await m_ServerConnection.startServer();
 
-                //start the server
-                await m_ServerConnection.startServer();
+                    //update
+                    await m_ServerConnection.getDevices();
 
-                //update
-                await m_ServerConnection.getDevices();
-
-                //update
-                await m_ServerConnection.getClips();
-
-                // Cleared only after server start, device fetch and clip fetch have all returned.
-                mInitializingService = false;
+                    //update
+                    await m_ServerConnection.getClips();
+                }
+                finally
+                {
+                    // Cleared once server start, device fetch and clip fetch have all returned or one has thrown.
+                    mInitializingService = false;
+                }
             }
         }
 

@@ -481,7 +481,10 @@ namespace NorvaVan
                 Task.Run(() => GlideClipboard.Tracker().analysisComplete());
                 Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => {
 
-                setUpdatesAvailableText();
+                if (updateDownloaded)
+                {
+                    setUpdatesAvailableText();
+                }
                 // On first use the dashboard is opened once the service is running, after the
                 // update text has been set.
                 if (UserSettings.FirstUseComplete == false)
@@ -508,9 +511,8 @@ namespace NorvaVan
 
         private void GearIcon_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // Compares the left button's state with the right button's state. The settings view
-            // opens unless both report the same state.
-            if (e.ButtonState != e.RightButton)
+            // The settings view opens when the left button is pressed.
+            if (e.ButtonState == MouseButtonState.Pressed)
             {
                 GlideSettingsBehavior(sender, e);
                 changeWindowState(ViewState.Settings);
@@ -554,8 +556,8 @@ namespace NorvaVan
             Task.Run(LogUploader.uploadMostRecentlyCreatedLog);
         }
         /// <summary>
-        /// Tooltips and the canvas menu are dismissed before the clips are cleared in the
-        /// background.
+        /// Tooltips and the canvas menu are dismissed before the clips are cleared on the server in
+        /// the background, and then on the board.
         /// </summary>
         private void DiskFullClearOk_OnClick(object sender, RoutedEventArgs e)
         {
@@ -564,7 +566,7 @@ namespace NorvaVan
             hideCanvasMenu();
 
             diskFullMessage.Visibility = Visibility.Collapsed;
-            Task.Run(ClearClipboardClicked);
+            clearCanvas();
         }
 
         private void OnBackClicked(object sender, MouseButtonEventArgs e)
@@ -739,9 +741,12 @@ namespace NorvaVan
             UpdateInfo = UpdateUtil.isUpdateAvailable();
             if (App.L_Resource.isHPSA_ServiceRunning())
             {
-                // Re-enables the notification on every check while the service runs. Example: 5 s
-                // first interval → DAY_IN_MS from then on.
-                updateNotificationSeen = false;  // we found an update now so make notification available
+                // Re-enables the notification when a check finds an update. Example: 5 s first
+                // interval → DAY_IN_MS from then on.
+                if (UpdateInfo.available)
+                {
+                    updateNotificationSeen = false;  // we found an update now so make notification available
+                }
                 if (checkForUpdatesTimer.Interval < Constants.DAY_IN_MS)
                 {
                     checkForUpdatesTimer.Interval = Constants.DAY_IN_MS;  // check for updates every 24 hours
@@ -765,9 +770,8 @@ namespace NorvaVan
         }
 
         /// <summary>
-        /// MaxHeight is the work area height minus the taskbar thickness. For example, with a work
-        /// area 1040 high and a taskbar 40 thick, MaxHeight is 1000. The resize edge follows the
-        /// taskbar side.
+        /// MaxHeight is the work area height, which already leaves out the taskbar. The resize edge
+        /// follows the taskbar side.
         /// </summary>
         private void resizeWindowPosition()
         {
@@ -777,7 +781,7 @@ namespace NorvaVan
                 taskBarThickness = TaskbarInfo.GetThickness();
             m_log.Debug(StringDecoder.Decode(31097) + taskBarThickness);
 
-            MaxHeight = (workArea.Height - taskBarThickness);
+            MaxHeight = workArea.Height;
 
             if (TaskbarInfo.ShouldResizeFromTop())
             {
@@ -980,12 +984,12 @@ namespace NorvaVan
         }
 
         /// <summary>
-        /// Clears the clips immediately and then shows the disk-full control in its confirm state,
-        /// with the error control hidden.
+        /// Reports the click and shows the disk-full control in its confirm state, with the error
+        /// control hidden; its Ok clears the clips.
         /// </summary>
         private void clearClip_Click(object sender, RoutedEventArgs e)
         {
-            clearAllClips();
+            LogSendSettings();
             diskFullMessage.ClearPrompt.Visibility = Visibility.Collapsed;
             diskFullMessage.ClearConfirm.Visibility = Visibility.Visible;
             diskFullMessage.Visibility = Visibility.Visible;
