@@ -228,5 +228,19 @@ namespace NorvaVan.Tests
             // Nothing listens: the WebException is caught and counts as a failure.
             Assert.False(WithClipUrl("http://127.0.0.1:" + LocalServer.FreePort() + "/api/1/clip", () => GlideClipboard.clearClips("dev1")));
         }
+
+        [Fact]
+        public void PostOfClipsGivesTrueOnlyForAnAnswerWithNoFailures()
+        {
+            foreach (var answer in new[] { Tuple.Create(HttpStatusCode.OK, "{}", true), Tuple.Create(HttpStatusCode.OK, "{\"failed\":[{}]}", false),
+                Tuple.Create(HttpStatusCode.InternalServerError, "{}", false) })
+            {
+                using (var server = new LocalServer(answer.Item1, answer.Item2))
+                {
+                    Assert.Equal(answer.Item3, WithClipUrl(server.Url + "/api/1/clip", () => GlideClipboard.dropClipSync(new Clips(), "dev1")));
+                    Assert.Equal("/api/1/clip/dev1", server.Path);
+                }
+            }
+        }
     }
 }

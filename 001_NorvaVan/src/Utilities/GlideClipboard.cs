@@ -41,8 +41,8 @@ namespace NorvaVan.Utilities
         {
             try
             {
-                // Created on first use. Returns null if creation throws, and callers in this class
-                // call through the result without checking.
+                // Created on first use. Returns null if creation throws, so callers in this class
+                // call through the result with ?.
                 if (null == mTracker)
                 {
                     mTracker = new gaTracker(App.L_Resource.getTouchPoint());
@@ -61,7 +61,7 @@ namespace NorvaVan.Utilities
             {
                 string dtype = WebUtil.GetDType(WebUtil.GetMimeType(file.Extension));
 
-                Tracker().sendClipFileUse(clip_type.File, action, (int)file.Length, dtype);
+                Tracker()?.sendClipFileUse(clip_type.File, action, (int)file.Length, dtype);
 
                 // Music and video files also get a duration read from the file's metadata.
                 if (dtype == Constants.DEVICE_TYPE_MUSIC || dtype == Constants.DEVICE_TYPE_VIDEO)
@@ -100,18 +100,18 @@ namespace NorvaVan.Utilities
 
             if (IsEmail(text))
             {
-                Tracker().sendClipboardUse(clip_type.Email, action);
+                Tracker()?.sendClipboardUse(clip_type.Email, action);
                 return new TextAttributes(text, AttributeType.email);
             }
             else if (UrlUtil.isUrl(text))
             {
-                Tracker().sendClipboardUse(clip_type.Url, action);
+                Tracker()?.sendClipboardUse(clip_type.Url, action);
                 return new TextAttributes(text, AttributeType.url);
             }
             else //default tex case, just display as regular text
             {
                 text = Truncate(text);
-                Tracker().sendClipboardUse(clip_type.Text, action);
+                Tracker()?.sendClipboardUse(clip_type.Text, action);
                 return new TextAttributes(text, AttributeType.text);
             }
         }
@@ -162,7 +162,7 @@ namespace NorvaVan.Utilities
             Clip clip = new Clip
             {
                 type = Constants.CLIP_TYPE_DRAG,
-                attributes = CreateFileAttributes(ref file, action).ToDictionary()
+                attributes = CreateFileAttributes(ref file, action)?.ToDictionary()
             };
             clip.time_stamp = Convert.ToDouble(timeStamp);
             clip.visibility = "1,2";
@@ -240,7 +240,7 @@ namespace NorvaVan.Utilities
             }
             string ts = GlideClipboard.epochTime();
             int add_index = 0;
-            Tracker().sendClipFileBatch(action, files.Length);
+            Tracker()?.sendClipFileBatch(action, files.Length);
             //loop through our files
             foreach (string file_uri in files)
             {
@@ -258,7 +258,7 @@ namespace NorvaVan.Utilities
                     result = error_codes.FoldersNotAllowed;
                     // result keeps the last skip reason and is never reset, so the method can
                     // return an error even though other files were uploaded.
-                    Tracker().sendException(error_codes.FoldersNotAllowed);
+                    Tracker()?.sendException(error_codes.FoldersNotAllowed);
                     m_log.Debug("File: " + file_uri + " is a directory, ignoring.");
                     continue;
                 } 
@@ -271,6 +271,12 @@ namespace NorvaVan.Utilities
                 // All files in one batch share the timestamp ts, so add_order is what keeps their
                 // relative order.
                 Clip clip = createFileClip(FileUtil.GetUNCPath(file_uri), action, ts);
+                if (clip.attributes == null)
+                {
+                    result = error_codes.UnknownError;
+                    m_log.Debug("File: " + file_uri + " attributes could not be read, ignoring.");
+                    continue;
+                }
                 // createFileClip has already sent a tracker event by this point, so files rejected
                 // as too big are still counted.
                 string file_size = clip.attributes[GlideFileAttributes.FILE_SIZE];
@@ -279,7 +285,7 @@ namespace NorvaVan.Utilities
                 {
                     result = error_codes.FileTooBig;
                     m_log.Debug("File: " + file_uri + " is too large ( " + file_size + "), ignoring.");
-                    Tracker().sendException(error_codes.FileTooBig);
+                    Tracker()?.sendException(error_codes.FileTooBig);
                     continue;
                 }
                 else
@@ -333,7 +339,7 @@ namespace NorvaVan.Utilities
 
             var retClip = postClip(clips, device_id).Result;
             //Returns true if we were able to make a POST request to poid and no failed transactions were returned
-            bool result = true;
+            bool result = false;
             if (retClip != null)
             {
                 result = retClip != null;
@@ -357,8 +363,8 @@ namespace NorvaVan.Utilities
             catch (Exception e)
             {
                 m_log.Error("Error postClip: " + e);
-                // On an exception the caller gets an empty response instead of null.
-                result = new ClipResponseArray();
+                // On an exception the caller gets null, as when no response came.
+                result = null;
             }
 
             return result;
