@@ -1,6 +1,6 @@
 using log4net;
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.IO.Pipes;
 using System.Security.AccessControl;
@@ -23,7 +23,8 @@ namespace NorvaVan.Utilities
         static private string m_pipeName = "NorvaVanPipeGlobal";
         static private string m_currentUserSid;
         static private int m_maxPipeInstances = 8;
-        static private Dictionary<string, NamedPipeServerStream> m_pipeServers = new Dictionary<string, NamedPipeServerStream>();
+        static private ConcurrentDictionary<string, NamedPipeServerStream> m_pipeServers = new ConcurrentDictionary<string, NamedPipeServerStream>();
+        static private bool m_destroyed = false;
         static private ReceiveHandler m_Receive = null;
         static public ReceiveHandler Receiver
         {
@@ -32,10 +33,12 @@ namespace NorvaVan.Utilities
         }
 
         /// <summary>
-        /// Disposes every pipe server; the dictionary entries remain afterwards.
+        /// Disposes every pipe server and stops their listeners from being made again; the
+        /// dictionary entries remain afterwards.
         /// </summary>
         static public void Destroy()
         {
+            m_destroyed = true;
             foreach (var server in m_pipeServers)
             {
                 using (var pipeServer = server.Value)
@@ -55,6 +58,7 @@ namespace NorvaVan.Utilities
             // connects.
             m_pipeName = NorvaVanUtilities.GlidepipeConnectionUtil.getPipeName(currentUserSid);
             Receiver += receive;
+            m_destroyed = false;
             InitializePipe();
         }
         static public void CheckIfPipeIsReady()
@@ -122,8 +126,8 @@ namespace NorvaVan.Utilities
         }
 
         /// <summary>
-        /// Handles one client per connection, then always recreates the listener for the same id in
-        /// finally.
+        /// Handles one client per connection, then recreates the listener for the same id in
+        /// finally unless the pipe servers were destroyed.
         /// </summary>
         static private void WaitForConnectionCallBack(IAsyncResult iar)
         {
@@ -165,7 +169,10 @@ namespace NorvaVan.Utilities
             }
             finally
             {
-                StartPipeCreation(pipeId);
+                if (!m_destroyed)
+                {
+                    StartPipeCreation(pipeId);
+                }
             }
         }
 
@@ -187,9 +194,16 @@ namespace NorvaVan.Utilities
                 // Capacity is passed in as the buffer size and updated by the call to the length
                 // written.
                 int buf_len = path_buffer.Capacity;
-                if (NorvaVanUtilities.WindowsNativeMethod.QueryFullProcessImageName(processHandle, 0, path_buffer, ref buf_len))
+                try
                 {
-                    return path_buffer.ToString();
+                    if (NorvaVanUtilities.WindowsNativeMethod.QueryFullProcessImageName(processHandle, 0, path_buffer, ref buf_len))
+                    {
+                        return path_buffer.ToString();
+                    }
+                }
+                finally
+                {
+                    NorvaVanUtilities.WindowsNativeMethod.CloseHandle(processHandle);
                 }
             }
 
