@@ -64,7 +64,7 @@ namespace NorvaVan
         #region IMultiValueConverter Members
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            if (values.Length >= 3)
+            if (values.Length >= 3 && values[0] is TextBlock && values[1] is string)
             {
                 TextBlock sourceTextBlock = values[0] as TextBlock;
 

@@ -13,6 +13,7 @@ namespace NorvaVan
     {
         public event EventHandler m_clickhandler;
         public event EventHandler m_closeCallback;
+        private bool m_closing = false;
 
         public ToastNotficationWindow()
         {
@@ -40,10 +41,10 @@ namespace NorvaVan
         private void CloseWithAnimation()
         {
             Storyboard storyboard = FindResource("CloseAnimation") as Storyboard;
-            if (storyboard != null)
+            // Only the first close (a click or the timer) runs the fade, Close and the callback.
+            if (storyboard != null && !m_closing)
             {
-                // Each call adds another Completed handler to the same resource instance, so a
-                // second close before the fade ends can run Close and the callback more than once.
+                m_closing = true;
                 storyboard.Completed += (s, a) =>
                 {
                     // Close the window after the close animation ends

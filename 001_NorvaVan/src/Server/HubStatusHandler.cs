@@ -41,11 +41,12 @@ namespace NorvaVan.Server
 
             try
             {
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-                var myStreamReader = new StreamReader(response.GetResponseStream());
-                // Only HTTP 200 counts as success; other statuses usually arrive as a WebException
-                // caught below.
-                return response.StatusCode == System.Net.HttpStatusCode.OK;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                {
+                    // Only HTTP 200 counts as success; other statuses usually arrive as a
+                    // WebException caught below.
+                    return response.StatusCode == System.Net.HttpStatusCode.OK;
+                }
             }
             catch (Exception e)
             {

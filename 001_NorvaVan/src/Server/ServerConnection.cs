@@ -161,8 +161,8 @@ namespace NorvaVan.Server {
                 }
 
             } catch (Exception ex) {
-                // Parse and handler failures are swallowed and logged only at Debug level.
-                m_log.Debug(LOG_MESSAGES.MSG_ERROR_SERVER_EVENT_HANDLER + ex.Message);
+                // Parse and handler failures are logged as errors.
+                m_log.Error(LOG_MESSAGES.MSG_ERROR_SERVER_EVENT_HANDLER + ex.Message);
             }
         }
 

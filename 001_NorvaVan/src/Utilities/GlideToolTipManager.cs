@@ -40,6 +40,7 @@ namespace NorvaVan.Utilities
 
         public void startFirstSet(bool show)
         {
+            HideCurrent();
             m_currentIndex = 0;
             m_endIndex = 2;
             if(show)

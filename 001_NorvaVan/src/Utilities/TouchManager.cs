@@ -158,12 +158,15 @@ namespace NorvaVan.Utilities
 
         private bool isScrolling = false;
         private bool isTouchDown = false;
+        private bool isDragging = false;
 
         private bool useAccelerationInertia = false;
         public bool TouchDown(Point pt)
         {
             downTS = DateTime.Now;
             startingPoint = pt;
+            currentPoint = pt;
+            isDragging = false;
             // A new touch stops any momentum and timer from the previous gesture.
             this.Momentum = new Vector(0, 0);
             this.isTouchDown = true;
@@ -183,8 +186,7 @@ namespace NorvaVan.Utilities
             if (TouchIsTap())
             {
                 m_log.Debug("Tap event fired.");
-                // Tap has no null check; it throws when no handler is attached.
-                Tap(currentControl, new EventArgs());
+                Tap?.Invoke(currentControl, new EventArgs());
                 return true; // tap events handled by the control (open/select file)
             }
             else if (isScrolling && useAccelerationInertia)
@@ -211,10 +213,14 @@ namespace NorvaVan.Utilities
             this.currentPoint = pt;
             if (isDraggingEnough())
             {
-                m_log.Debug("Dragging fired.");
-                // A horizontal move of more than 5 px wins over scrolling and reports a drag on
-                // every move after that. DragStarted is raised without a null check.
-                DragStarted(this.currentControl, new EventArgs());
+                // A horizontal move of more than 5 px wins over scrolling; the drag is reported
+                // once a gesture.
+                if (!isDragging)
+                {
+                    m_log.Debug("Dragging fired.");
+                    isDragging = true;
+                    DragStarted?.Invoke(this.currentControl, new EventArgs());
+                }
                 return hasAction;
             }
 
@@ -245,11 +251,9 @@ namespace NorvaVan.Utilities
         private bool isSwiping()
         {
             bool retVal = false;
-            double xDistance = Math.Abs(this.startingPoint.X - this.endPoint.X);
-            double yDistance = Math.Abs(this.startingPoint.Y - this.endPoint.Y);
+            double xDistance = Math.Abs(this.startingPoint.X - this.currentPoint.X);
+            double yDistance = Math.Abs(this.startingPoint.Y - this.currentPoint.Y);
 
-            // Uses endPoint, which is only set on touch up, so during a move it compares against
-            // the previous gesture's end.
             if (yDistance > 75 && yDistance > xDistance)
             {
                 return true;

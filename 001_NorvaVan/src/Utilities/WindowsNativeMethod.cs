@@ -156,10 +156,11 @@ namespace NorvaVan.Utilities
         /// </summary>
         private static double GetScale()
         {
-            var wnd = new System.Windows.Interop.HwndSource(new System.Windows.Interop.HwndSourceParameters());
-
-            System.Windows.Media.Matrix m = wnd.CompositionTarget.TransformToDevice;
-            return ScreenUtil.GetPerfectScale(m.M11);
+            using (var wnd = new System.Windows.Interop.HwndSource(new System.Windows.Interop.HwndSourceParameters()))
+            {
+                System.Windows.Media.Matrix m = wnd.CompositionTarget.TransformToDevice;
+                return ScreenUtil.GetPerfectScale(m.M11);
+            }
         }
 
         /// <summary>
@@ -357,9 +358,7 @@ namespace NorvaVan.Utilities
                 top = screenBottom - height - margin;
                 if (IsAlwaysOnTop())
                 {
-                    // Taskbar bounds here are still in device pixels, unlike the scaled values
-                    // above.
-                    top = top - taskbar.Position.Bottom + taskbar.Position.Top;
+                    top = top - taskbarBottom + taskbarTop;
                 }
                                 
             }
@@ -412,7 +411,7 @@ namespace NorvaVan.Utilities
                     break;
 
                 default:
-                    throw new ArgumentOutOfRangeException("An unexpected screen edge was detected.");
+                    throw new ArgumentOutOfRangeException("uEdge", "An unexpected screen edge was detected.");
             }
             return new MonitorRect { Position = rect, Alignment = alignment };
         }
