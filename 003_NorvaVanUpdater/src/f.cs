@@ -161,7 +161,7 @@ internal sealed class Inflater {
             if (blockType == StoredBlock) {
                 if (storedRemaining > 0) {
                     int chunk = Math.Min(count, storedRemaining);
-                    bitReader.FillFromStream(buffer, offset, chunk);
+                    chunk = bitReader.FillFromStream(buffer, offset, chunk);
                     window.Write(buffer, offset, chunk);
                     offset += chunk;
                     storedRemaining -= chunk;
@@ -389,11 +389,12 @@ internal sealed class Inflater {
             bitBuffer = 0u;
         }
 
-        internal void FillFromStream(byte[] buffer, int offset, int count) {
+        internal int FillFromStream(byte[] buffer, int offset, int count) {
             int read = stream.Read(buffer, offset, count);
             // Position counts bits, so bytes read directly are shifted by 3 (times 8). It uses the
-            // count actually read, which may be short at end of stream.
+            // count actually read, which may be short, and returns it to the caller.
             Position += read << 3;
+            return read;
         }
     }
 

@@ -45,13 +45,16 @@ namespace NorvaVan.Tests
             Updater updater = Analysed();
             Assert.True(updater.hasAnalysisRun());
             Assert.True(updater.hasUpdates(new[] { "NorvaVan" }));
+            Assert.False(updater.hasUpdates(new[] { "Missing" }));
         }
 
         [Fact]
         public void UpdateAppliesTheTitlesUpdatesThenHasNothingToApply()
         {
             Updater updater = Analysed();
+            Assert.True(updater.hasUpdates(new[] { "NorvaVan" }));
             Assert.True(updater.Update(new[] { "NorvaVan" }));
+            Assert.False(updater.hasUpdates(new[] { "NorvaVan" }));
             string left = File.ReadAllText(m_catalogue);
             Assert.DoesNotContain("NV-1.1", left);
             Assert.Contains("OT-2.0", left);

@@ -97,8 +97,6 @@ namespace NorvaVanUpdater
             {
                 m_log.Debug("Starting Update: " + titles[0]);
                
-                 // The fetched list is kept in the field, so a later hasUpdates call reuses it
-                 // instead of querying again.
                  updates = mUpdateAPI.GetUpdatesList(titles, null);
                 
                 var updateIds = new List<string>();
@@ -129,12 +127,8 @@ namespace NorvaVanUpdater
        }
        public bool hasUpdates(string[] titles)
        {
-            // Only the first call queries; later calls return the cached count even if different
-            // titles are passed.
-            if (updates == null)
-            {
-                updates = mUpdateAPI.GetUpdatesList(titles, null);
-            }
+            // Each call queries for the titles passed, so updates applied since are not counted.
+            updates = mUpdateAPI.GetUpdatesList(titles, null);
             
             m_log.Debug("hasUpdates: " + updates.Count);
             return updates.Count > 0 ? true : false;
@@ -151,12 +145,14 @@ namespace NorvaVanUpdater
         {
             m_log.Debug("Running Analyis with level: " + level);
             analysis_run = false;
-            // The timer starts before RunAnalysis is called, so if that call fails the first tick
-            // still finds no analysis running and raises the completion event.
-            refreshTimer.Start();
             try
             {
-                return mUpdateAPI.RunAnalysis(null, level);
+                // The timer starts only once the analysis has started, so a failed start raises
+                // no completion event.
+                if (!mUpdateAPI.RunAnalysis(null, level))
+                    return false;
+                refreshTimer.Start();
+                return true;
               
             }
             catch (Exception e)
