@@ -90,16 +90,17 @@ namespace NorvaVanUtilities
         /// <param name="newConnectivity">Whether connected to a network or not</param>
         public void ConnectivityChanged(NLM_CONNECTIVITY newConnectivity)
         {
-            if (NetworkContectivityChanged != null)
+            var handler = NetworkContectivityChanged;
+            if (handler != null)
             {
                 // Raised on a worker thread so subscribers never block the COM notification call;
                 // handlers must do their own thread marshalling.
                 Task.Run(() => {
                     var args = new NetworkConectivityChangedArgs();
-                    // Any nonzero connectivity flag, including local-only access, counts as
-                    // connected.
-                    args.Connected = ((uint)newConnectivity != 0);
-                    NetworkContectivityChanged(this, args);
+                    // Any connectivity flag other than the no-traffic ones, including local-only
+                    // access, counts as connected.
+                    args.Connected = ((newConnectivity & ~(NLM_CONNECTIVITY.NLM_CONNECTIVITY_IPV4_NOTRAFFIC | NLM_CONNECTIVITY.NLM_CONNECTIVITY_IPV6_NOTRAFFIC)) != 0);
+                    handler(this, args);
                 });
             }
         }

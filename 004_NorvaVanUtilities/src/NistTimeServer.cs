@@ -27,13 +27,15 @@ namespace NorvaVanUtilities
             webRequest.UserAgent = Constants.Utilities;
             webRequest.ContentType = Constants.ApplicationJsonContentType;
             webRequest.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
-            var webResponse = await webRequest.GetResponseAsync();
-            if ((webResponse as HttpWebResponse)?.StatusCode == HttpStatusCode.OK)
+            using (var webResponse = await webRequest.GetResponseAsync())
             {
-                var webResponseStream = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
-                // Takes the first digit run in the body as milliseconds since 1970, in seconds here.
-                Double unixStyleTime = Convert.ToInt64(Regex.Match(webResponseStream, @"\d+").Value) / 1000.0;
-                currentTimeFromTimeServer = new System.DateTime(1970, 1, 1).AddSeconds(unixStyleTime);
+                if ((webResponse as HttpWebResponse)?.StatusCode == HttpStatusCode.OK)
+                {
+                    var webResponseStream = new StreamReader(webResponse.GetResponseStream()).ReadToEnd();
+                    // Takes the first digit run in the body as milliseconds since 1970, in seconds here.
+                    Double unixStyleTime = Convert.ToInt64(Regex.Match(webResponseStream, @"\d+").Value) / 1000.0;
+                    currentTimeFromTimeServer = new System.DateTime(1970, 1, 1).AddSeconds(unixStyleTime);
+                }
             }
             return currentTimeFromTimeServer;
         }

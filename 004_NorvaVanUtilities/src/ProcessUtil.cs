@@ -20,28 +20,30 @@ namespace NorvaVanUtilities
             var fullyQualifiedPath = Path.Combine(Directory.GetCurrentDirectory(), processName);
             try
             {
-                var process = new Process();
-                var startInfo = new ProcessStartInfo();
-                startInfo.FileName = fullyQualifiedPath;
-                if (runas)
+                using (var process = new Process())
                 {
-                    // The runas verb needs UseShellExecute, which is the default on .NET
-                    // Framework; a declined elevation prompt throws and returns false.
-                    startInfo.Verb = "runas";
+                    var startInfo = new ProcessStartInfo();
+                    startInfo.FileName = fullyQualifiedPath;
+                    if (runas)
+                    {
+                        // The runas verb needs UseShellExecute, which is the default on .NET
+                        // Framework; a declined elevation prompt throws and returns false.
+                        startInfo.Verb = "runas";
+                    }
+                    startInfo.Arguments = args;
+                    process.StartInfo = startInfo;
+
+                    process.Start();
+
+                    // The wait runs on a pool thread so the caller's thread stays free until the child
+                    // exits.
+                    await Task.Run(() =>
+                    {
+                        process.WaitForExit();
+                    });
+
+                    return (0 == process.ExitCode);
                 }
-                startInfo.Arguments = args;
-                process.StartInfo = startInfo;
-
-                process.Start();
-
-                // The wait runs on a pool thread so the caller's thread stays free until the child
-                // exits.
-                await Task.Run(() =>
-                {
-                    process.WaitForExit();
-                });
-
-                return (0 == process.ExitCode);
             }
             catch (Exception ex)
             {

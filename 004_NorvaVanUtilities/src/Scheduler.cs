@@ -53,9 +53,9 @@ namespace NorvaVanUtilities
                 }
                 catch (Exception e)
                 {
-                    // Errors are logged and swallowed; callers cannot tell whether the task was
-                    // registered.
+                    // Errors are logged and passed on, so callers know the task was not registered.
                     m_log.Error("Exception in Scheduler.ScheduleTask: " + e.Message);
+                    throw;
                 }
             }
         }

@@ -87,6 +87,10 @@ namespace NorvaVanUtilities
                 [In][MarshalAs(UnmanagedType.LPStruct)] Guid riid,
                 out IntPtr ppv);
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         /// <summary>
         /// Method to generate thumbnails of a file with particular filename
         /// </summary>
@@ -139,7 +143,7 @@ namespace NorvaVanUtilities
 
             IntPtr hbitmap = IntPtr.Zero;
             // Detach hands ownership of the HBITMAP to this code; FromHbitmap copies it into a
-            // managed Bitmap.
+            // managed Bitmap, and the HBITMAP is then deleted.
             assharedBitmap.Detach(out hbitmap);
 
             // The caller must persist this key; it is what GetThumbnailByID later takes to fetch
@@ -147,6 +151,7 @@ namespace NorvaVanUtilities
             thumbnailId = wtsThumbnailId.rgbKey;
 
             Bitmap assharedBitmapManaged = Image.FromHbitmap(hbitmap);
+            DeleteObject(hbitmap);
 
             return assharedBitmapManaged;
         }
@@ -172,6 +177,7 @@ namespace NorvaVanUtilities
                 (int)CLSCTX.CLSCTX_INPROC, iid, out ptr);
              IThumbnailCache thumbCache = (IThumbnailCache)
                         Marshal.GetObjectForIUnknown(ptr);
+            Marshal.Release(ptr);
 
             IShellItem isi;
             SHCreateItemFromParsingName(filePath, IntPtr.Zero,
@@ -204,6 +210,7 @@ namespace NorvaVanUtilities
                 (int)CLSCTX.CLSCTX_INPROC, iid, out ptr);
             IThumbnailCache thumbCache = (IThumbnailCache)
                         Marshal.GetObjectForIUnknown(ptr);
+            Marshal.Release(ptr);
 
             ISharedBitmap assharedBitmap;
             WTS_THUMBNAILID thumbId;
@@ -220,6 +227,7 @@ namespace NorvaVanUtilities
             assharedBitmap.Detach(out hbitmap);
 
             Bitmap assharedBitmapManaged = Image.FromHbitmap(hbitmap);
+            DeleteObject(hbitmap);
 
             return assharedBitmapManaged;
         }
