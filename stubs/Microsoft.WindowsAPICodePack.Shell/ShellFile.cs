@@ -1,6 +1,6 @@
 // Stand-in for the Windows API Code Pack's shell objects (Microsoft.WindowsAPICodePack.Shell), holding
-// only what NorvaVan calls: ShellFile.FromFilePath(path).Properties.System.Media.Duration.Value. The
-// shell's property system is not here, so the duration is read from the file itself through
+// only what NorvaVan calls: ShellFile.FromFilePath(path).Properties.System.Media.Duration.Value and
+// Dispose. The shell's property system is not here, so the duration is read from the file itself through
 // TagLibSharp. Like the shell's System.Media.Duration it is given in 100-nanosecond units, and has no
 // value for a file whose format TagLibSharp doesn't know or whose header tells no length.
 using System;
@@ -9,7 +9,7 @@ using Microsoft.WindowsAPICodePack.Shell.PropertySystem;
 
 namespace Microsoft.WindowsAPICodePack.Shell
 {
-    public class ShellFile
+    public class ShellFile : IDisposable
     {
         private ShellFile(string path)
         {
@@ -28,6 +28,13 @@ namespace Microsoft.WindowsAPICodePack.Shell
                 throw new FileNotFoundException("No file at the given path.", path);
             }
             return new ShellFile(path);
+        }
+
+        /// <summary>
+        /// The shell's object is released here; this stand-in holds nothing open between reads.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -128,6 +128,14 @@ namespace NorvaVan.Utilities
                 {
                     filesize = filesize * 1024*1024;
                 }
+                else if (sizeinfo[1].Equals("GB"))
+                {
+                    filesize = filesize * 1024*1024*1024;
+                }
+                else if (sizeinfo[1].Equals("TB"))
+                {
+                    filesize = filesize * 1024*1024*1024*1024L;
+                }
                 return Convert.ToInt64(filesize);
             } 
         }
@@ -172,9 +180,7 @@ namespace NorvaVan.Utilities
 
                     return getDateTimeUTC(m_MetaData["Created date"]);
                 }
-                // When the column is missing this returns local time rather than UTC, unlike the
-                // parsed path.
-                return DateTime.Now;
+                return DateTime.UtcNow;
             }
         }
         //Author name if any
@@ -286,16 +292,17 @@ namespace NorvaVan.Utilities
         {
            get{
 
-               var shellFile = ShellFile.FromFilePath(this.m_path);
-
-               // The shell Duration property is stored in 100-nanosecond units even though the
-               // variable is named for nanoseconds.
-               var durationInNanoSeconds = shellFile.Properties.System.Media.Duration.Value;
-               if (!durationInNanoSeconds.HasValue)
+               using (var shellFile = ShellFile.FromFilePath(this.m_path))
                {
-                   return "";
+                   // The shell Duration property is stored in 100-nanosecond units even though the
+                   // variable is named for nanoseconds.
+                   var durationInNanoSeconds = shellFile.Properties.System.Media.Duration.Value;
+                   if (!durationInNanoSeconds.HasValue)
+                   {
+                       return "";
+                   }
+                   return formattedDuration(durationInNanoSeconds.Value);
                }
-               return formattedDuration(durationInNanoSeconds.Value);
            }
         }
         public static string formattedDuration(double nanoSeconds)
@@ -667,9 +674,9 @@ namespace NorvaVan.Utilities
             foreach (Shell32.FolderItem2 item in objFolder.Items()) // iterate all files inside objfolder
             {                
                 
-                // The comparison is exact and case-sensitive, so filePath must match the shell's
-                // form of the path or the map stays empty.
-                if (item.Path.Equals(filePath)) // if the file in the list matches the file path, fetch all the details of the file
+                // Case is ignored, as the file system does, so filePath may differ in case from
+                // the shell's form of the path.
+                if (item.Path.Equals(filePath, StringComparison.OrdinalIgnoreCase)) // if the file in the list matches the file path, fetch all the details of the file
                 {
                     
                         for (int i = 0; i < detailsMetadata.Count; i++)

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -43,9 +44,8 @@ namespace NorvaVan.Utilities
                 return null;
             }
             #region img thumbnail
-            // The cache file is named after the parent folder, so every file in the same folder
-            // maps to the same thumbnail PNG, and whichever was written first is returned for all
-            // of them.
+            // The cache file is named after the file's full path, so each file has its own
+            // thumbnail PNG.
             string thumbnailPath = getThumbnailParentLocation(path);
             if (File.Exists(thumbnailPath))
             {
@@ -81,7 +81,7 @@ namespace NorvaVan.Utilities
                                 using (var mem = new MemoryStream())
                                 {
                                     // FileMode.Create truncates any existing cache file, so a
-                                    // concurrent writer for the same folder overwrites rather than
+                                    // concurrent writer for the same file overwrites rather than
                                     // appends.
                                     using (var fs = new FileStream(thumbnailPath, FileMode.Create, FileAccess.ReadWrite))
                                     {
@@ -176,9 +176,8 @@ namespace NorvaVan.Utilities
                     isValid = false;
                     foreach (DirectoryInfo child in dirInfo.GetDirectories())
                     {
-                        // Names are compared case-sensitively with ==, so a case mismatch reports
-                        // the file as missing.
-                        if (child.Name == parts[i])
+                        // Names are compared ignoring case, as the file system does.
+                        if (string.Equals(child.Name, parts[i], StringComparison.OrdinalIgnoreCase))
                         {
                             dirInfo = child;
                             isValid = true;
@@ -192,7 +191,7 @@ namespace NorvaVan.Utilities
                     isValid = false;
                     foreach (FileInfo child in dirInfo.GetFiles())
                     {
-                        if (child.Name == parts[parts.Length - 1])
+                        if (string.Equals(child.Name, parts[parts.Length - 1], StringComparison.OrdinalIgnoreCase))
                         {
                             return true;
                         }
@@ -205,13 +204,16 @@ namespace NorvaVan.Utilities
 
         public static string getThumbnailParentLocation(string path)
         {
-            String[] fileParts = path.Split('\\');
             string rootThumbnailDir = Constants.GetThumbnailDirectory();
             Directory.CreateDirectory(rootThumbnailDir);
-            // Takes the second-to-last segment; a path with no backslash makes the index -1 and
-            // throws.
-            string uniqueParent = fileParts[fileParts.Length - 2] + ".png";
-            string thumbnailPath = Path.Combine(rootThumbnailDir, uniqueParent);
+            // The hex SHA-256 of the full path, so files of the same folder (or of folders of
+            // the same name) get different names.
+            string uniqueName;
+            using (SHA256 sha = SHA256.Create())
+            {
+                uniqueName = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(path))).Replace("-", "") + ".png";
+            }
+            string thumbnailPath = Path.Combine(rootThumbnailDir, uniqueName);
             return thumbnailPath;
         }
     }

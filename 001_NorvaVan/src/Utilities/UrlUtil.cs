@@ -35,19 +35,22 @@ namespace NorvaVan.Utilities
             
                 
                 var webRequest = WebRequest.Create(new Uri(imageUrl, UriKind.Absolute));
-                // -1 is Timeout.Infinite, so a stalled server blocks this thread with no time
-                // limit.
-                webRequest.Timeout = -1;
-                var reader = new BinaryReader(webRequest.GetResponse().GetResponseStream());
+                // 100 seconds, the web requests' own default, so a stalled server ends in an
+                // exception and null.
+                webRequest.Timeout = 100000;
                 var ms = new MemoryStream();
                 var buffer = new byte[bufferSize];
-                // The response is copied into memory in 100-byte chunks so the bitmap decodes from
-                // a complete, seekable stream.
-                int count = reader.Read(buffer, 0, bufferSize);
-                while (count > 0)
+                // Closing the reader closes the response stream, which frees the connection.
+                using (var reader = new BinaryReader(webRequest.GetResponse().GetResponseStream()))
                 {
-                    ms.Write(buffer, 0, count);
-                    count = reader.Read(buffer, 0, bufferSize);
+                    // The response is copied into memory in 100-byte chunks so the bitmap decodes
+                    // from a complete, seekable stream.
+                    int count = reader.Read(buffer, 0, bufferSize);
+                    while (count > 0)
+                    {
+                        ms.Write(buffer, 0, count);
+                        count = reader.Read(buffer, 0, bufferSize);
+                    }
                 }
 
                 oBitmap.BeginInit();
@@ -77,8 +80,7 @@ namespace NorvaVan.Utilities
             if (!url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) &&
                 !url.StartsWith("https://", StringComparison.OrdinalIgnoreCase) &&
                  !url.StartsWith("http:", StringComparison.OrdinalIgnoreCase) &&
-                  !url.StartsWith("https:", StringComparison.OrdinalIgnoreCase) &&
-                  !url.StartsWith("www.", StringComparison.OrdinalIgnoreCase))
+                  !url.StartsWith("https:", StringComparison.OrdinalIgnoreCase))
             {
                 url = "http://" + url;
             }
@@ -92,7 +94,7 @@ namespace NorvaVan.Utilities
             try
             {               
                 Uri instUri = new Uri(url, UriKind.RelativeOrAbsolute);
-                string domain = "http://" + instUri.Host;
+                string domain = instUri.GetLeftPart(UriPartial.Authority);
                 string html = UrlUtil.FetchHtml(url);
                 if (string.IsNullOrEmpty(html))
                 {
@@ -225,11 +227,12 @@ namespace NorvaVan.Utilities
                 httpWReq.CookieContainer = new CookieContainer();
                 httpWReq.AllowAutoRedirect = true;
                 // 応答データを受信するためのStreamを取得
-                StreamReader sr = new StreamReader(
+                using (StreamReader sr = new StreamReader(
                     ((System.Net.HttpWebResponse)httpWReq.GetResponse())
-                        .GetResponseStream());
-
-                html = sr.ReadToEnd();
+                        .GetResponseStream()))
+                {
+                    html = sr.ReadToEnd();
+                }
 
             }
             catch (Exception ex)

@@ -275,11 +275,12 @@ namespace NorvaVan.Utilities
             try
             {
                 // An empty machine name opens the local machine's HKLM through the remote API.
-                RegistryKey localKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "");
-                RegistryKey localSubKey = localKey.OpenSubKey("SOFTWARE\\Velvito-Calmelix\\HPSPDashboard");
-
-                if (localSubKey != null)  // 32 bit system with 32 AND 64 bit orbit installed
-                    value = localSubKey.GetValue(key);
+                using (RegistryKey localKey = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ""))
+                using (RegistryKey localSubKey = localKey.OpenSubKey("SOFTWARE\\Velvito-Calmelix\\HPSPDashboard"))
+                {
+                    if (localSubKey != null)  // 32 bit system with 32 AND 64 bit orbit installed
+                        value = localSubKey.GetValue(key);
+                }
               
 
                 // The cast to string throws if the value is not a string. That exception is caught
@@ -659,9 +660,9 @@ namespace NorvaVan.Utilities
         public void sendLegalRead(legal_action action)
         {
             string category = gv.baz(19165);
-            // current_screen is null until a window has been viewed, so calling ToString on it
-            // would throw.
-            sendEvent(category, action.ToString(), current_screen.ToString(), 0);
+            // current_screen is null until a window has been viewed; the event then goes without
+            // a label.
+            sendEvent(category, action.ToString(), current_screen, 0);
         }
 
         public void sendDownloadClick(downloadClick type)
@@ -675,7 +676,7 @@ namespace NorvaVan.Utilities
         public void sendButtonClick(button_action action)
         {
             string category = gv.baz(19017);
-            sendEvent(category, action.ToString(), current_screen.ToString(), 0);
+            sendEvent(category, action.ToString(), current_screen, 0);
         }
 
         public void sendButtonClick(button_action action, screens screen)
